@@ -27,6 +27,8 @@ namespace EVMETOR.eShop.PortModifyTool.Tests
         {
             Assert.Equal("sa", Utility.GetAccountFromConnStr(ConnStr));
             Assert.Equal("abc123", Utility.GetPwdFromConnStr(ConnStr));
+            Assert.Equal("abc123", Utility.GetPwdFromConnStr(ConnStr.TrimEnd(';')));
+            Assert.Equal("sa", Utility.GetAccountFromConnStr("Data Source=127.0.0.1,1433;Password=abc123;User ID=sa"));
         }
 
         [Fact]
@@ -34,12 +36,19 @@ namespace EVMETOR.eShop.PortModifyTool.Tests
         {
             Assert.Equal("data source=10.0.0.5,14330;Initial Catalog=eShop;User ID=eshop;Password=secret;",
                 Utility.GetNewConnStr(ConnStr, "10.0.0.5", "14330", "eshop", "secret"));
+            Assert.Equal("data source=10.0.0.5,14330;Initial Catalog=eShop;User ID=eshop;Password=secret",
+                Utility.GetNewConnStr("Data Source=127.0.0.1,1433;Initial Catalog=eShop;User ID=sa;Password=a,123", "10.0.0.5", "14330", "eshop", "secret"));
+            Assert.Equal("data source=10.0.0.5,14330;Password=secret;User ID=eshop",
+                Utility.GetNewConnStr("Data Source=127.0.0.1,1433;Password=abc123;User ID=sa", "10.0.0.5", "14330", "eshop", "secret"));
         }
 
         [Fact]
         public void DataSourceWithoutPortGivesEmptyIpAndPort()
         {
             string connStr = "Data Source=127.0.0.1;Initial Catalog=eShop;";
+            Assert.Equal(string.Empty, Utility.GetDataSourceIPFromConnStr(connStr));
+            Assert.Equal(string.Empty, Utility.GetPortFromConnStr(connStr));
+            connStr = "Data Source=127.0.0.1;Initial Catalog=eShop;Password=a,123;";
             Assert.Equal(string.Empty, Utility.GetDataSourceIPFromConnStr(connStr));
             Assert.Equal(string.Empty, Utility.GetPortFromConnStr(connStr));
         }

@@ -38,7 +38,7 @@ namespace EVMETOR.eShop.PortModifyTool
         public static string GetPortFromConnStr(string connStr)
         {
             string port = string.Empty;
-            string regex = @"data\s*source\s*=\s*.*\s*,\s*\d+";
+            string regex = @"data\s*source\s*=\s*[^;]*\s*,\s*\d+";
 
             Match m = Regex.Match(connStr, regex, RegexOptions.IgnoreCase);
             if (m.Length > 0)
@@ -63,7 +63,7 @@ namespace EVMETOR.eShop.PortModifyTool
         public static string GetDataSourceIPFromConnStr(string connStr)
         {
             string dsIP = string.Empty;// 实例数据库连接IP
-            string regex = @"data\s*source\s*=\s*.*\s*,\s*\d+";//匹配其中Data Source的IP和端口
+            string regex = @"data\s*source\s*=\s*[^;]*\s*,\s*\d+";//匹配其中Data Source的IP和端口
 
             Match m = Regex.Match(connStr, regex, RegexOptions.IgnoreCase);
             if (m.Length > 0)// 匹配到Data Source的端口IP这一段
@@ -94,7 +94,7 @@ namespace EVMETOR.eShop.PortModifyTool
         public static string GetAccountFromConnStr(string connStr)
         {
             string actStr = string.Empty;
-            string regex = @"User\s*ID\s*=\s*([^;]*?);[\s\S]*";
+            string regex = @"User\s*ID\s*=\s*([^;]*?)(?:;|$)[\s\S]*";
 
             Match m = Regex.Match(connStr, regex, RegexOptions.IgnoreCase);
             if (m.Success && m.Length > 0 && m.Groups.Count > 1)
@@ -112,7 +112,7 @@ namespace EVMETOR.eShop.PortModifyTool
         public static string GetPwdFromConnStr(string connStr)
         {
             string pwdStr = string.Empty;
-            string regex = @"Password\s*=\s*([^;]*?);[\s\S]*";
+            string regex = @"Password\s*=\s*([^;]*?)(?:;|$)[\s\S]*";
 
             Match m = Regex.Match(connStr, regex, RegexOptions.IgnoreCase);
             if (m.Success && m.Length > 0 && m.Groups.Count > 1)
@@ -135,7 +135,7 @@ namespace EVMETOR.eShop.PortModifyTool
             string newData = string.Format("data source={0},{1}", ip, port);
 
             // 匹配IP端口
-            string regex_ip_port = @"data\s*source\s*=\s*.*\s*,\s*\d+";
+            string regex_ip_port = @"data\s*source\s*=\s*[^;]*\s*,\s*\d+";
             Match m_ip_port = Regex.Match(connStr, regex_ip_port, RegexOptions.IgnoreCase);
 
             if (m_ip_port.Length > 0 && !string.IsNullOrEmpty(ip) && !string.IsNullOrEmpty(port))// 匹配到Data Source的端口IP这一段
@@ -144,21 +144,21 @@ namespace EVMETOR.eShop.PortModifyTool
             }
 
             // 匹配账户密码
-            string regex_act = @"User\s*ID\s*=\s*([^;]*?);";
-            string regex_pwd = @"Password\s*=\s*([^;]*?);";
+            string regex_act = @"User\s*ID\s*=\s*([^;]*?)(?=;|$)";
+            string regex_pwd = @"Password\s*=\s*([^;]*?)(?=;|$)";
 
             // 匹配账户密码
             Match m_act = Regex.Match(r, regex_act, RegexOptions.IgnoreCase);
             
             if (m_act.Success && m_act.Length > 0 && m_act.Groups.Count > 1 && !string.IsNullOrEmpty(account))
             {
-                r = Regex.Replace(r, regex_act, string.Format("User ID={0};", account).Replace("$", "$$"), RegexOptions.IgnoreCase);
+                r = Regex.Replace(r, regex_act, string.Format("User ID={0}", account).Replace("$", "$$"), RegexOptions.IgnoreCase);
             }
             // 匹配账户密码
             Match m_pwd = Regex.Match(r, regex_pwd, RegexOptions.IgnoreCase);
             if (m_pwd.Success && m_pwd.Length > 0 && m_pwd.Groups.Count > 1 && !string.IsNullOrEmpty(pwd))
             {
-                r = Regex.Replace(r, regex_pwd, string.Format("Password={0};", pwd).Replace("$", "$$"), RegexOptions.IgnoreCase);
+                r = Regex.Replace(r, regex_pwd, string.Format("Password={0}", pwd).Replace("$", "$$"), RegexOptions.IgnoreCase);
             }
             return r;
         }
